@@ -1,0 +1,103 @@
+/*
+ * Typed form item for bool values. It holds a single value, a high and a low bound, and a list for
+ * in-tests, and returns each one boxed as object through the QueryItem overrides, so callers can
+ * read any item without knowing its type. The constructors set PropertyName, Enable and Operator
+ * on the base class. Enable defaults to true and Operator to null when they are not given.
+ */
+using System.Collections.Generic;
+using System.Linq;
+using System;
+
+namespace Jalnovik.EDS.ExcelAddIn.Core.Criterion.QueryItem
+{
+    /// <summary>
+    ///  单个查询条件，用于构建表单查询条件，从查询对象获取相关数据或构建SQL Where Statement
+    ///  propertyName的值存放查询对象的属性名称，当值为序列或数组时，必须与查询对象的属性一一对应
+    /// </summary>
+    public class BooleanQueryItem : QueryItem
+    {
+        public BooleanQueryItem(string propertyName)
+        {
+            this.PropertyName = propertyName;
+            this.Enable = true;
+            this.Operator = null;
+        }
+
+        public BooleanQueryItem(string propertyName, bool enabled)
+        {
+            this.PropertyName = propertyName;
+            this.Enable = enabled;
+            this.Operator = null;
+        }
+
+        public BooleanQueryItem(string propertyName, string op)
+        {
+            this.PropertyName = propertyName;
+            this.Enable = true;
+            this.Operator = op;
+        }
+
+        public BooleanQueryItem(string propertyName, bool enabled, string op)
+        {
+            this.PropertyName = propertyName;
+            this.Enable = enabled;
+            this.Operator = op;
+        }
+
+        /// <summary>
+        /// Fields that are never set stay false, so the getters return false, never null.
+        /// </summary>
+        private bool value;
+        private bool valueHi;
+        private bool valueLo;
+        private List<bool> valueIn = new List<bool>();
+
+        public override Object GetValue()
+        {
+            return value;
+        }
+
+        public void setValue(bool value)
+        {
+            this.value = value;
+        }
+
+        public override Object GetValueHi()
+        {
+            return valueHi;
+        }
+
+        public void setValueHi(bool valueHi)
+        {
+            this.valueHi = valueHi;
+        }
+
+        public override Object GetValueLo()
+        {
+            return valueLo;
+        }
+
+        public void setValueLo(bool valueLo)
+        {
+            this.valueLo = valueLo;
+        }
+
+        /// <summary>
+        /// Builds a new list of boxed values on each call, so changes to the returned list do not
+        /// reach this item. If setValueIn was given null, this call throws ArgumentNullException.
+        /// </summary>
+        public override List<Object> GetValueIn()
+        {
+
+            return valueIn.Cast<object>().ToList();
+        }
+
+        public void setValueIn(List<bool> values)
+        {
+            // Keeps the caller's list itself, so later changes to that list show up in GetValueIn.
+            valueIn = values;
+        }
+
+
+    }
+}

@@ -1,0 +1,63 @@
+using System;
+using System.Collections.Generic;
+using System.Threading;
+using System.Windows.Forms;
+
+namespace Jalnovik.EDS.ExcelAddIn.Core
+{
+    public partial class FrmLoading : BaseForm
+    {
+        /// <summary>
+        /// Shared across threads with no lock. Each StartLoading pushes one signal, and EndLoading
+        /// closes the most recently opened window first.
+        /// </summary>
+        private static Stack<AutoResetEvent> waiters = new Stack<AutoResetEvent>();
+
+        public FrmLoading()
+        {
+            InitializeComponent();
+        }
+
+        /// <summary>
+        /// 开启加载窗口
+        /// </summary>
+        public static void StartLoading()
+        {
+            //开启加载窗体执行线程
+            AutoResetEvent wait = new AutoResetEvent(false);
+            //添加等待信号控制
+            waiters.Push(wait);
+            // The window runs its own modal loop on a delegate-pool thread, so the caller's thread
+            // is not blocked.
+            new Action<AutoResetEvent>(w =>
+            {
+                try
+                {
+                    FrmLoading form = new FrmLoading();
+                    // A second thread waits for the close signal and marshals Close onto the
+                    // window's thread. If the signal comes before the handle exists, Invoke throws
+                    // and the exception is ignored, leaving the window open.
+                    new Action<FrmLoading>(f =>
+                    {
+                        try
+                        {
+                            //等待关闭信号
+                            w.WaitOne();
+                            f.Invoke(new System.Windows.Forms.MethodInvoker(f.Close));
+                        }
+                        catch (Exception) { } //忽略异常,避免窗体未创建完成，出现异常
+                    }).BeginInvoke(form, null, null);
+                    form.ShowDialog();
+                }
+                catch (Exception) { } //忽略异常,避免窗体未创建完成，出现异常
+            }).BeginInvoke(wait, null, null);
+        }
+
+        public static void EndLoading()
+        {
+            // Calling this with no pending window does nothing.
+            if (waiters.Count > 0)
+                waiters.Pop().Set();
+        }
+    }
+}
