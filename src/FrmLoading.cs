@@ -45,11 +45,11 @@ namespace Jalnovik.EDS.ExcelAddIn.Core
                             w.WaitOne();
                             f.Invoke(new System.Windows.Forms.MethodInvoker(f.Close));
                         }
-                        catch (Exception) { } //忽略异常,避免窗体未创建完成，出现异常
+                        catch (System.Exception) { } //忽略异常,避免窗体未创建完成，出现异常
                     }).BeginInvoke(form, null, null);
                     form.ShowDialog();
                 }
-                catch (Exception) { } //忽略异常,避免窗体未创建完成，出现异常
+                catch (System.Exception) { } //忽略异常,避免窗体未创建完成，出现异常
             }).BeginInvoke(wait, null, null);
         }
 

@@ -56,6 +56,18 @@ namespace Jalnovik.EDS.ExcelAddIn.Core.Criterion
             queryString.Append(ascStr);
             return queryString.ToString();
         }
+        public override string ToQueryString()
+        {
+            return ToQueryString(true, true);
+        }
+        public override string ToQueryString(bool namedParam)
+        {
+            return ToQueryString(namedParam, true);
+        }
+        public override string ToQueryString(bool namedParam, bool lowercase)
+        {
+            return ToQueryString(null, lowercase);
+        }
         public static Order asc(string orderBy)
         {
             return new Order(orderBy, true);

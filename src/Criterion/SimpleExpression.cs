@@ -5,7 +5,7 @@
  * supply the matching value under the same derived name. The alias comes from the base class, so
  * it reflects whatever alias map QueryCriteria pushed in before rendering.
  */
-using Jalnovik.EDS.ExcelAddIn.Core.Util;
+using Jalnovik.EDS.ExcelAddIn.Core.Utils;
 using System.Collections.Generic;
 using System.Text;
 namespace Jalnovik.EDS.ExcelAddIn.Core.Criterion

@@ -28,7 +28,7 @@ namespace Jalnovik.EDS.ExcelAddIn.Core.Utils
                     }
                 }
             }
-            catch (Exception ex)
+            catch (System.Exception ex)
             {
                 Commons.EdsLoggers.Error("EdsLogger","winForm日文字体设置失败!", ex);
             }

@@ -96,7 +96,7 @@ namespace Jalnovik.EDS.ExcelAddIn.Core.Utils
                 doc.LoadXml(xml);
                 return JsonConvert.SerializeXmlNode(doc);
             }
-            catch (Exception)
+            catch (System.Exception)
             {
                 return xml;
             }
