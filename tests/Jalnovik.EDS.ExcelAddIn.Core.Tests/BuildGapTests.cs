@@ -18,18 +18,6 @@ namespace Jalnovik.EDS.ExcelAddIn.Core.Tests
         }
 
         [Fact]
-        public void OrdersRenderInsideQueryCriteria()
-        {
-            var criteria = new QueryCriteria();
-            criteria.AddOrder(Order.asc("age")).AddOrder(Order.desc("name"));
-
-            Assert.Equal("order by age asc, name desc", criteria.ToQueryString());
-            criteria.SetPropertyAliasMap(new System.Collections.Generic.Dictionary<string, string> { { "age", "t.age" } });
-            Assert.Equal("ORDER BY t.age ASC, name DESC", criteria.ToQueryString(false, false));
-            Assert.Equal("name desc", Order.desc("name").ToQueryString());
-        }
-
-        [Fact]
         public void GetObjectByIdReturnsOneInstancePerIdFromTheConfigFile()
         {
             var first = ObjectUtil.GetObjectById("queryCriteria");

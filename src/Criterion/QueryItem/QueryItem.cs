@@ -361,7 +361,7 @@ namespace Jalnovik.EDS.ExcelAddIn.Core.Criterion.QueryItem
 				return null;
 			}
 
-			return QueryUtils.IsNull(GetPropertyName());
+			return QueryUtils.IsNotNull(GetPropertyName());
 		}
 
 		/// <summary>
@@ -384,7 +384,7 @@ namespace Jalnovik.EDS.ExcelAddIn.Core.Criterion.QueryItem
 			}
 			else if(GetValueIn().Count==1)
 			{
-				return Eq(postfix);
+				return QueryUtils.Eq(GetPropertyName(), GetValueIn()[0], postfix);
 			}
 
 			// GetValueIn is called again for each check, so subclasses should return the same
@@ -413,7 +413,7 @@ namespace Jalnovik.EDS.ExcelAddIn.Core.Criterion.QueryItem
 			}
 			else if(GetValueIn().Count==1)
 			{
-				return Ne(postfix);
+				return QueryUtils.Ne(GetPropertyName(), GetValueIn()[0], postfix);
 			}
 
 			object[] c = GetValueIn().ToArray();
