@@ -77,9 +77,10 @@ namespace Jalnovik.EDS.ExcelAddIn.Core
         {
             _isRunning = true;
             lastInovkeTime = DateTime.Now;
-            // The thread is created here but not started, so CheckTimeout only runs if something
-            // else starts it.
+            // A background thread, so a caller that never disposes the proxy can still exit.
             keepAliveThread = new Thread(CheckTimeout);
+            keepAliveThread.IsBackground = true;
+            keepAliveThread.Start();
         }
 
         public void Stop()

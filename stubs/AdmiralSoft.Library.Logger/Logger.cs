@@ -5,7 +5,8 @@
  * config file when that has a log4net section, and otherwise writes to the console.
  */
 using System;
-using System.Configuration;
+using System.IO;
+using System.Xml;
 using log4net;
 using log4net.Config;
 
@@ -37,9 +38,16 @@ namespace AdmiralSoft.Library.Logger
             {
                 if (!configured)
                 {
-                    if (ConfigurationManager.GetSection("log4net") != null)
+                    // The file is read directly: under Mono, System.Web can take over ConfigurationManager.
+                    var configFile = AppDomain.CurrentDomain.SetupInformation.ConfigurationFile;
+                    var config = new XmlDocument();
+                    if (File.Exists(configFile))
                     {
-                        XmlConfigurator.Configure();
+                        config.Load(configFile);
+                    }
+                    if (config.GetElementsByTagName("log4net").Count > 0)
+                    {
+                        XmlConfigurator.Configure(new FileInfo(configFile));
                     }
                     else
                     {
