@@ -44,12 +44,10 @@ namespace Jalnovik.EDS.ExcelAddIn.Core
         //     要添加到 System.Collections.Generic.List`1 的末尾处的对象。对于引用类型，该值可以为 null。
         public new  void Add(T item)
         {
-            // The index passed is Count after adding, which is one past the item's slot. Adding to
-            // an empty list reports index 1, unlike Insert and AddRange, which report the item's
-            // actual position.
+            // The item's index is Count - 1 after adding, as Insert and AddRange report it.
             base.Add(item);
             if (OnInsert != null)
-                OnInsert(this, new NListEventArgs<T>(item, this.Count));
+                OnInsert(this, new NListEventArgs<T>(item, this.Count - 1));
         }
         //
         // 摘要:

@@ -62,11 +62,13 @@ namespace Jalnovik.EDS.ExcelAddIn.Commons
         }
 
         /// <summary>
-        /// Empty body: calls return without logging anything.
+        /// 以调试级别记录键和值, 未指定日志名称时使用 DebugLogKeyName。
         /// </summary>
         public static void InfoDebug(string contentKey, object contentValue, string logKeyName = null)
         {
-
+            CreateLogger(logKeyName ?? DebugLogKeyName);
+            if (tempLogger != null)
+                tempLogger.Debug(contentKey + ":" + contentValue);
         }
 
         /// <summary>
