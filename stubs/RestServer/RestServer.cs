@@ -77,7 +77,7 @@ namespace RestServer
             {
                 body = reader.ReadToEnd();
             }
-            var cookies = ReadCookies(request.Headers["Cookie"]);
+            var cookies = ReadPairs(request.Headers["Cookie"], ';');
             string sessionId = cookies.ContainsKey("SESSION") ? cookies["SESSION"] : null;
             string user;
 
@@ -87,8 +87,7 @@ namespace RestServer
             }
             else if (path.EndsWith("/login"))
             {
-                var fields = body.Split('&').Select(o => o.Split(new[] { '=' }, 2)).Where(o => o.Length == 2)
-                    .GroupBy(o => o[0]).ToDictionary(o => o.Key, o => o.First()[1]);
+                var fields = ReadPairs(body, '&');
                 var missing = new[] { "userName", "password" }.Where(o => !fields.ContainsKey(o) || fields[o] == "").ToList();
                 if (missing.Any())
                 {
@@ -153,14 +152,21 @@ namespace RestServer
             }
         }
 
-        private static Dictionary<string, string> ReadCookies(string header)
+        /// <summary>
+        /// Reads name=value pairs: a form body split on '&amp;', a Cookie header on ';'. The first value of a name wins.
+        /// </summary>
+        private static Dictionary<string, string> ReadPairs(string text, char separator)
         {
-            var cookies = new Dictionary<string, string>();
-            foreach (var pair in (header ?? "").Split(';').Select(o => o.Split(new[] { '=' }, 2)).Where(o => o.Length == 2))
+            var pairs = new Dictionary<string, string>();
+            foreach (var pair in (text ?? "").Split(separator).Select(o => o.Split(new[] { '=' }, 2)).Where(o => o.Length == 2))
             {
-                cookies[pair[0].Trim()] = pair[1].Trim();
+                string name = pair[0].Trim();
+                if (!pairs.ContainsKey(name))
+                {
+                    pairs[name] = pair[1];
+                }
             }
-            return cookies;
+            return pairs;
         }
 
         /// <summary>
