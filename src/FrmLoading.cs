@@ -34,10 +34,10 @@ namespace Jalnovik.EDS.ExcelAddIn.Core
                 try
                 {
                     FrmLoading form = new FrmLoading();
-                    // A second thread waits for the close signal and marshals Close onto the
-                    // window's thread. If the signal comes before the handle exists, Invoke throws
-                    // and the exception is ignored, leaving the window open.
-                    new Action<FrmLoading>(f =>
+                    // A second thread, started once the window's handle exists (Load), waits for
+                    // the close signal and marshals Close onto the window's thread. A signal that
+                    // came earlier is kept by the AutoResetEvent.
+                    form.Load += (s, e) => new Action<FrmLoading>(f =>
                     {
                         try
                         {

@@ -44,6 +44,16 @@ namespace Jalnovik.EDS.ExcelAddIn.Core.Tests
         }
 
         [Fact]
+        public void EndLoadingRightAfterStartLoadingClosesTheWindow()
+        {
+            // 关闭信号早于窗体句柄创建时, 窗体也要关闭
+            FrmLoading.StartLoading();
+            FrmLoading.EndLoading();
+            Thread.Sleep(3000);
+            WaitForLoading(false);
+        }
+
+        [Fact]
         public void FontFollowsTheUiCulture()
         {
             var culture = Thread.CurrentThread.CurrentUICulture;
