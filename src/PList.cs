@@ -78,11 +78,10 @@ namespace Jalnovik.EDS.ExcelAddIn.Core
         //     要从 System.Collections.Generic.List`1 中移除的对象。对于引用类型，该值可以为 null。
         public new  void Remove(T item)
         {
-            // The index is read before removal. An item that is not in the list gives -1, and the
-            // delete event still fires with that index.
+            // The index is read before removal. An item that is not in the list is not removed,
+            // and no delete event fires.
             var index = base.IndexOf(item);
-            base.Remove(item);
-            if (OnDelete != null)
+            if (base.Remove(item) && OnDelete != null)
                 OnDelete(this, new NListEventArgs<T>(item, index));
         }
         //
@@ -136,13 +135,11 @@ namespace Jalnovik.EDS.ExcelAddIn.Core
             // item's real position, starting from the old Count.
             var index = this.Count;
             base.AddRange(collection);
-            // Enumerates the collection a second time. A collection that yields different items on
-            // each pass would report events that do not match what was added.
-            foreach (var item in collection)
+            // The events carry the list's own items, not a second pass over the collection.
+            for (; index < this.Count; index++)
             {
                 if (OnInsert != null)
-                    OnInsert(this, new NListEventArgs<T>(item, index));
-                index++;
+                    OnInsert(this, new NListEventArgs<T>(this[index], index));
             }
         }
         //
@@ -165,14 +162,15 @@ namespace Jalnovik.EDS.ExcelAddIn.Core
         //     index 小于零。-或- index 大于 System.Collections.Generic.List`1.Count。
         public new  void InsertRange(int index, IEnumerable<T> collection)
         {
-            // Events are raised only after the whole range is inserted, one per item, with
+            // Events are raised only after the whole range is inserted, one per stored item, with
             // consecutive indexes starting at the given index.
+            var count = this.Count;
             base.InsertRange(index, collection);
-            foreach (var item in collection)
+            var end = index + this.Count - count;
+            for (; index < end; index++)
             {
                 if (OnInsert != null)
-                    OnInsert(this, new NListEventArgs<T>(item, index));
-                index++;
+                    OnInsert(this, new NListEventArgs<T>(this[index], index));
             }
         }
     }

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using Xunit;
 
 namespace Jalnovik.EDS.ExcelAddIn.Core.Tests
@@ -23,8 +24,26 @@ namespace Jalnovik.EDS.ExcelAddIn.Core.Tests
             list.RemoveAt(0);
             list.RemoveRange(1, 2);
 
-            Assert.Equal(new[] { "+1@0", "+2@1", "+3@0", "+4@3", "+5@4", "+6@1", "-2@3", "-9@-1", "-3@0", "-1@1", "-4@1" }, events);
+            Assert.Equal(new[] { "+1@0", "+2@1", "+3@0", "+4@3", "+5@4", "+6@1", "-2@3", "-3@0", "-1@1", "-4@1" }, events);
             Assert.Equal(new[] { 6, 5 }, list);
+        }
+
+        public class Row
+        {
+            public string Name { get; set; }
+        }
+
+        [Fact]
+        public void RangeEventsCarryTheStoredItems()
+        {
+            var list = new PList<Row>();
+            var events = new List<string>();
+            list.OnInsert += (s, e) => events.Add(e.Item.Name + "@" + e.Index + (ReferenceEquals(list[e.Index], e.Item) ? "" : " (copy)"));
+
+            list.AddRange(new[] { "E", "F" }.Select(n => new Row { Name = n }));
+            list.InsertRange(1, new[] { "G" }.Select(n => new Row { Name = n }));
+
+            Assert.Equal(new[] { "E@0", "F@1", "G@1" }, events);
         }
     }
 }
