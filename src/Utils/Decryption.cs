@@ -43,7 +43,7 @@ namespace Jalnovik.EDS.ExcelAddIn.Core.Utils
                     return false;
                 }
                 
-                byte[] jalnovik = new byte[11];
+                byte[] jalnovik = new byte[13];
                 Array.Copy(coreByte, offset, jalnovik, 0, jalnovik.Length);
                 offset += jalnovik.Length;
                 if (Encoding.ASCII.GetString(jalnovik) == "jalnovik&^%&*")
