@@ -131,16 +131,9 @@ namespace Jalnovik.EDS.ExcelAddIn.Core
         //     collection 为 null。
         public new  void AddRange(IEnumerable<T> collection)
         {
-            // The starting index is read before the range is appended. The events then report each
-            // item's real position, starting from the old Count.
-            var index = this.Count;
-            base.AddRange(collection);
-            // The events carry the list's own items, not a second pass over the collection.
-            for (; index < this.Count; index++)
-            {
-                if (OnInsert != null)
-                    OnInsert(this, new NListEventArgs<T>(this[index], index));
-            }
+            // Appending is inserting at the old Count, so the events report each item's real
+            // position, starting from there.
+            InsertRange(this.Count, collection);
         }
         //
         // 摘要:
@@ -162,8 +155,8 @@ namespace Jalnovik.EDS.ExcelAddIn.Core
         //     index 小于零。-或- index 大于 System.Collections.Generic.List`1.Count。
         public new  void InsertRange(int index, IEnumerable<T> collection)
         {
-            // Events are raised only after the whole range is inserted, one per stored item, with
-            // consecutive indexes starting at the given index.
+            // Events are raised only after the whole range is inserted, one per stored item (not a
+            // second pass over the collection), with consecutive indexes starting at the given index.
             var count = this.Count;
             base.InsertRange(index, collection);
             var end = index + this.Count - count;
