@@ -2,8 +2,10 @@ namespace Jalnovik.EDS.ExcelAddIn.Core.Utils
 {
     using System;
     using System.Collections.Generic;
+    using System.Drawing;
     using System.IO;
     using System.Linq;
+    using System.Runtime.Serialization;
     using System.Runtime.Serialization.Formatters.Binary;
     using System.Text;
     using System.Windows.Forms;
@@ -87,7 +89,7 @@ namespace Jalnovik.EDS.ExcelAddIn.Core.Utils
 
             }
             var content = Encoding.UTF8.GetString(buf);
-            return DateTimeUtil.DeserializeCustom(new JavaScriptSerializer(new SimpleTypeResolver()) { MaxJsonLength = int.MaxValue }, content) as T;
+            return DateTimeUtil.DeserializeCustom(new JavaScriptSerializer(new ExpectedTypeResolver(typeof(T))) { MaxJsonLength = int.MaxValue }, content) as T;
         }
 
         public static byte[] SerializeToJsonBuf(object obj)
@@ -137,7 +139,7 @@ namespace Jalnovik.EDS.ExcelAddIn.Core.Utils
             }
             using (var memStream = new MemoryStream(uncompressedBuffer))
             {
-                BinaryFormatter bf = new BinaryFormatter();
+                BinaryFormatter bf = new BinaryFormatter() { Binder = new DataTypeBinder() };
                 return bf.Deserialize(memStream);
             }
         }
@@ -184,6 +186,67 @@ namespace Jalnovik.EDS.ExcelAddIn.Core.Utils
                 }
             }
             return buffers.ToArray();
+        }
+
+        /// <summary>
+        /// 只解析目标类型的对象图中声明的类型(或其子类); 报文里的其他类型名不会被实例化
+        /// </summary>
+        private class ExpectedTypeResolver : SimpleTypeResolver
+        {
+            private readonly HashSet<Type> expected = new HashSet<Type>();
+
+            public ExpectedTypeResolver(Type type)
+            {
+                Expect(type);
+            }
+
+            private void Expect(Type type)
+            {
+                if (type == null || type == typeof(object) || !expected.Add(type))
+                {
+                    return;
+                }
+                Expect(type.GetElementType());
+                var members = type.GetProperties().Where(o => o.CanWrite).Select(o => o.PropertyType)
+                    .Concat(type.GetFields().Where(o => !o.IsStatic).Select(o => o.FieldType));
+                foreach (var item in type.GetGenericArguments().Concat(members))
+                {
+                    Expect(item);
+                }
+            }
+
+            public override Type ResolveType(string id)
+            {
+                var type = base.ResolveType(id);
+                return type != null && expected.Any(o => o.IsAssignableFrom(type)) ? type : null;
+            }
+        }
+
+        /// <summary>
+        /// 二进制反序列化只接受数据类型: 值类型, 字符串, 流, 图像, 泛型集合, 它们的数组, 以及框架以外(本库和调用方)的类型
+        /// </summary>
+        private class DataTypeBinder : SerializationBinder
+        {
+            public override Type BindToType(string assemblyName, string typeName)
+            {
+                var type = Type.GetType(typeName + ", " + assemblyName, true);
+                if (!IsDataType(type))
+                {
+                    throw new SerializationException("不接受的类型: " + type.FullName);
+                }
+                return type;
+            }
+
+            private static bool IsDataType(Type type)
+            {
+                if (type.IsArray)
+                {
+                    return IsDataType(type.GetElementType());
+                }
+                var framework = type.Assembly == typeof(object).Assembly || type.Assembly.GlobalAssemblyCache;
+                return type.GetGenericArguments().All(IsDataType) && (!framework || type.IsValueType || type == typeof(string)
+                    || type == typeof(MemoryStream) || typeof(Image).IsAssignableFrom(type) || type.Namespace == "System.Collections.Generic");
+            }
         }
 
         public static Dictionary<string, string> ParseParaTo(string paraTo,string groupSplitStr,string itemSplitStr)

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Drawing;
+using System.Runtime.Serialization;
 using System.Web.Script.Serialization;
 using System.Windows.Forms;
 using Jalnovik.EDS.ExcelAddIn.Core.Utils;
@@ -14,6 +15,16 @@ namespace Jalnovik.EDS.ExcelAddIn.Core.Tests
         public DateTime Date { get; set; }
         public byte[] Data { get; set; }
         public Point Location { get; set; }
+    }
+
+    public class Counted
+    {
+        public static int Made;
+
+        public Counted()
+        {
+            Made++;
+        }
     }
 
     public class SerializationTests
@@ -48,6 +59,12 @@ namespace Jalnovik.EDS.ExcelAddIn.Core.Tests
 
             AssertSample(SerializationHelper.DeserializeBufToJsonObj<Sample>(SerializationHelper.SerializeToJsonBuf(sample)));
             Assert.Null(SerializationHelper.DeserializeJsonToObj("{not json"));
+
+            // 报文里所要类型以外的类型不会被实例化
+            var other = SerializationHelper.SerializeToJsonBuf(new Counted());
+            int made = Counted.Made;
+            Assert.Null(SerializationHelper.DeserializeBufToJsonObj<Sample>(other));
+            Assert.Equal(made, Counted.Made);
         }
 
         [Fact]
@@ -61,6 +78,10 @@ namespace Jalnovik.EDS.ExcelAddIn.Core.Tests
             var copy = (SessionInfo)SerializationHelper.Deserialize(SerializationHelper.Serialize(session));
             Assert.Equal(5, copy.ThreadId);
             Assert.Equal("alice", copy.UserId);
+
+            // 数据以外的类型(如委托)不被还原
+            Func<string, int> parse = int.Parse;
+            Assert.Throws<SerializationException>(() => SerializationHelper.Deserialize(SerializationHelper.Serialize(parse)));
         }
 
         [Fact]
