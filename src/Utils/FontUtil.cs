@@ -19,7 +19,7 @@ namespace Jalnovik.EDS.ExcelAddIn.Core.Utils
                         PrivateFontCollection pfc = new PrivateFontCollection();
                         string fontFile = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, @"Fonts\MSGothic.ttc");
                         pfc.AddFontFile(fontFile);
-                        Font font = new Font(pfc.Families[0].Name, 9f, FontStyle.Regular, GraphicsUnit.Point, 134);
+                        Font font = new Font(pfc.Families[0].Name, 9f, FontStyle.Regular, GraphicsUnit.Point, 128);
                         form.Font = font;
                         foreach (var item in form.Controls)
                         {
