@@ -101,7 +101,7 @@ namespace Jalnovik.EDS.ExcelAddIn.Core.Criterion
             string op = this.op;
             if (lowercase)
             {
-                op = op.ToLower();
+                op = op.ToLowerInvariant();
             }
             StringBuilder sb = new StringBuilder();
             sb.Append(propertyAlias);

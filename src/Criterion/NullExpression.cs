@@ -63,8 +63,8 @@ namespace Jalnovik.EDS.ExcelAddIn.Core.Criterion
             string operStr = _op;
             if (lowercase)
             {
-                // ToLower uses the current culture's casing rules.
-                operStr = operStr.ToLower();
+                // Invariant casing, so the text does not follow the current culture (the Turkish I).
+                operStr = operStr.ToLowerInvariant();
             }
             StringBuilder sb = new StringBuilder();
             sb.Append(propStr);
