@@ -113,7 +113,8 @@ namespace Jalnovik.EDS.ExcelAddIn.Core.Criterion
         public static ICriterion Like(string propertyName, object value, LikeMode likeMode = LikeMode.ANYWHERE)
         {
             // The mode defaults to ANYWHERE. The rendered operator is LIKE, and the parameter
-            // value becomes the stored value wrapped in percent signs, so "abc" becomes "%abc%".
+            // value becomes the stored value wrapped in percent signs as the mode asks, so with
+            // ANYWHERE "abc" becomes "%abc%".
             return SimpleExpression.Like(propertyName, value, likeMode);
         }
         /// <summary>

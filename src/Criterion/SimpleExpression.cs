@@ -26,6 +26,10 @@ namespace Jalnovik.EDS.ExcelAddIn.Core.Criterion
         /// </summary>
         private string _postfix;
         private LikeMode _matchMode;
+        /// <summary>
+        /// LIKE 值的格式, 依 LikeMode 的顺序: EXACT, START, END, ANYWHERE
+        /// </summary>
+        private static readonly string[] likeFormats = { "{0}", "{0}%", "%{0}", "%{0}%" };
 
         public object value
         { get { return _value; } set { _value = value; } }
@@ -56,9 +60,9 @@ namespace Jalnovik.EDS.ExcelAddIn.Core.Criterion
             // factories spelled it.
             if ("LIKE".Equals(this._op.ToUpper()) || "NOT LIKE".Equals(this._op.ToUpper()))
             {
-                // Wraps the value at both ends: "abc" becomes "%abc%". A null value formats as
-                // empty, giving "%%".
-                string value = string.Format("%{0}%", this._value);
+                // Wraps the value as the match mode asks: ANYWHERE makes "abc" "%abc%", START
+                // "abc%", END "%abc", EXACT "abc". A null value formats as empty.
+                string value = string.Format(likeFormats[(int)this._matchMode], this._value);
                 map.Add(alias, value);
             }
             else
@@ -77,7 +81,7 @@ namespace Jalnovik.EDS.ExcelAddIn.Core.Criterion
         {
             if ("LIKE".Equals(this._op.ToUpper()) || "NOT LIKE".Equals(this._op.ToUpper()))
             {
-                string value = string.Format("%{0}%", this._value);
+                string value = string.Format(likeFormats[(int)this._matchMode], this._value);
                 return new object[] { value };
             }
             return new object[] { this._value };
@@ -100,7 +104,7 @@ namespace Jalnovik.EDS.ExcelAddIn.Core.Criterion
             string op = this._op;
             if (lowercase)
             {
-                op = op.ToLower();
+                op = op.ToLowerInvariant();
             }
             StringBuilder buf = new StringBuilder();
             buf.Append(alias);
