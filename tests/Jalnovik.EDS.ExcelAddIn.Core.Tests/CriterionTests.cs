@@ -1,5 +1,7 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
+using System.Threading;
 using Jalnovik.EDS.ExcelAddIn.Core.Criterion;
 using Jalnovik.EDS.ExcelAddIn.Core.Criterion.QueryItem;
 using Xunit;
@@ -53,6 +55,25 @@ namespace Jalnovik.EDS.ExcelAddIn.Core.Tests
             orders.SetPropertyAliasMap(new Dictionary<string, string> { { "age", "t.age" } });
             Assert.Equal("ORDER BY t.age ASC, name DESC", orders.ToQueryString(false, false));
             Assert.Equal("name desc", Order.desc("name").ToQueryString());
+
+            // LIKE 的值按匹配方式加 %
+            var likes = new QueryCriteria(QueryUtils.Like("a", "x", LikeMode.START), QueryUtils.NotLike("b", "y", LikeMode.END),
+                QueryUtils.Like("c", "z", LikeMode.EXACT));
+            Assert.Equal(new object[] { "x%", "%y", "z" }, likes.GetParameters());
+            Assert.Equal(new Dictionary<string, object> { { "a", "x%" }, { "b", "%y" }, { "c", "z" } }, likes.GetNamedParametersMap());
+
+            // 小写的关键字不随当前区域(土耳其语的 I)变化
+            var culture = Thread.CurrentThread.CurrentCulture;
+            try
+            {
+                Thread.CurrentThread.CurrentCulture = new CultureInfo("tr-TR");
+                Assert.Equal("a is null and b is not null and c like @c and d in (@d1,@d2)", new QueryCriteria(QueryUtils.IsNull("a"),
+                    QueryUtils.IsNotNull("b"), QueryUtils.Like("c", "x"), QueryUtils.In("d", new object[] { 1, 2 })).ToQueryString());
+            }
+            finally
+            {
+                Thread.CurrentThread.CurrentCulture = culture;
+            }
         }
 
         [Fact]
@@ -113,6 +134,9 @@ namespace Jalnovik.EDS.ExcelAddIn.Core.Tests
             Assert.Equal("s <= @s", notLo.GetCriterion().ToQueryString());
             Assert.Equal("s >= @s", notHi.GetCriterion().ToQueryString());
             Assert.Null(new StringQueryItem("s", "between").GetCriterion());
+            var longLo = new LongQueryItem("l", "between"); longLo.setValueLo(5L);
+            Assert.Equal("l >= @l", longLo.GetCriterion().ToQueryString());
+            Assert.Equal(new object[] { 5L }, longLo.GetCriterion().GetParameters());
 
             // 不支持的操作
             Assert.Throws<SystemException>(() => new StringQueryItem("s", "around").GetCriterion());

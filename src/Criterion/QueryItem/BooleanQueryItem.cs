@@ -45,11 +45,12 @@ namespace Jalnovik.EDS.ExcelAddIn.Core.Criterion.QueryItem
         }
 
         /// <summary>
-        /// Fields that are never set stay false, so the getters return false, never null.
+        /// A value that is never set stays false, so its getter returns false, never null. Bounds
+        /// that are never set are null, so a range with one bound stays one-sided.
         /// </summary>
         private bool value;
-        private bool valueHi;
-        private bool valueLo;
+        private bool? valueHi;
+        private bool? valueLo;
         private List<bool> valueIn = new List<bool>();
 
         public override Object GetValue()

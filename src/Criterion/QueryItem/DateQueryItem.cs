@@ -45,12 +45,12 @@ namespace Jalnovik.EDS.ExcelAddIn.Core.Criterion.QueryItem
         }
 
         /// <summary>
-        /// Fields that are never set hold DateTime.MinValue, and the getters return that, never
-        /// null.
+        /// A value that is never set holds DateTime.MinValue, and its getter returns that, never
+        /// null. Bounds that are never set are null, so a range with one bound stays one-sided.
         /// </summary>
         private DateTime value;
-        private DateTime valueHi;
-        private DateTime valueLo;
+        private DateTime? valueHi;
+        private DateTime? valueLo;
         private List<DateTime> valueIn = new List<DateTime>();
 
         public override Object GetValue()

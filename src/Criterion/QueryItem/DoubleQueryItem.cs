@@ -45,11 +45,12 @@ namespace Jalnovik.EDS.ExcelAddIn.Core.Criterion.QueryItem
         }
 
         /// <summary>
-        /// Fields that are never set hold 0.0, and the getters return that, never null.
+        /// A value that is never set holds 0.0, and its getter returns that, never null. Bounds that
+        /// are never set are null, so a range with one bound stays one-sided.
         /// </summary>
         private Double value;
-        private Double valueHi;
-        private Double valueLo;
+        private Double? valueHi;
+        private Double? valueLo;
         private List<Double> valueIn = new List<Double>();
 
         public override Object GetValue()

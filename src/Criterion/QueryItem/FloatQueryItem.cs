@@ -45,11 +45,12 @@ namespace Jalnovik.EDS.ExcelAddIn.Core.Criterion.QueryItem
         }
 
         /// <summary>
-        /// Fields that are never set hold 0, and the getters return a boxed 0f, never null.
+        /// A value that is never set holds 0, and its getter returns a boxed 0f, never null. Bounds
+        /// that are never set are null, so a range with one bound stays one-sided.
         /// </summary>
         private float value;
-        private float valueHi;
-        private float valueLo;
+        private float? valueHi;
+        private float? valueLo;
         private List<float> valueIn = new List<float>();
 
         public override Object GetValue()

@@ -45,11 +45,12 @@ namespace Jalnovik.EDS.ExcelAddIn.Core.Criterion.QueryItem
         }
 
         /// <summary>
-        /// Fields that are never set hold 0, and the getters return a boxed 0, never null.
+        /// A value that is never set holds 0, and its getter returns a boxed 0, never null. Bounds
+        /// that are never set are null, so a range with one bound stays one-sided.
         /// </summary>
         private int value;
-        private int valueHi;
-        private int valueLo;
+        private int? valueHi;
+        private int? valueLo;
         private List<int> valueIn = new List<int>();
 
         public override Object GetValue()

@@ -45,11 +45,12 @@ namespace Jalnovik.EDS.ExcelAddIn.Core.Criterion.QueryItem
         }
 
         /// <summary>
-        /// Fields that are never set hold 0L, and the getters return that boxed, never null.
+        /// A value that is never set holds 0L, and its getter returns that boxed, never null. Bounds
+        /// that are never set are null, so a range with one bound stays one-sided.
         /// </summary>
         private long value;
-        private long valueHi;
-        private long valueLo;
+        private long? valueHi;
+        private long? valueLo;
         private List<long> valueIn = new List<long>();
 
         public override Object GetValue()
