@@ -6,12 +6,14 @@ using Jalnovik.EDS.ExcelAddIn.Core.Utils;
 namespace Jalnovik.EDS.ExcelAddIn.Commons
 {
     /// <summary>
-    /// Static facade that routes every call through a single shared logger, rebuilt whenever the
-    /// log name changes, so all names share one cached instance.
+    /// Static facade that routes every call through one cached logger per thread, rebuilt whenever
+    /// the log name that thread uses changes.
     /// </summary>
     public class EdsLoggers
     {
+        [ThreadStatic]
         private static ILogger tempLogger;
+        [ThreadStatic]
         private static string currentLogName;
         private static object locker = new object();
         private const string DebugLogKeyName = "EdsLogger";
@@ -22,8 +24,8 @@ namespace Jalnovik.EDS.ExcelAddIn.Commons
         /// </summary>
         private static void CreateLogger(string logKeyName)
         {
-            // The lock covers only the swap of name and logger. A caller can still get a logger
-            // that another thread replaces right after this method returns.
+            // Name and logger are per thread, so another thread's log name can't replace the
+            // logger between this call and its use.
             lock (locker)
             {
                 if (currentLogName != logKeyName)
