@@ -43,6 +43,7 @@ namespace Jalnovik.EDS.ExcelAddIn.Core
                         {
                             //等待关闭信号
                             w.WaitOne();
+                            w.Close(); //信号已收到, 释放等待句柄
                             f.Invoke(new System.Windows.Forms.MethodInvoker(f.Close));
                         }
                         catch (System.Exception) { } //忽略异常,避免窗体未创建完成，出现异常
