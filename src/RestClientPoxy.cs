@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
@@ -35,9 +36,9 @@ namespace Jalnovik.EDS.ExcelAddIn.Core
         private int heartStopCount;
         /// <summary>
         /// Sessions are keyed by managed thread id; key -1 holds the default session used by
-        /// threads that have none of their own.
+        /// threads that have none of their own. Threads set their sessions concurrently.
         /// </summary>
-        private static IDictionary<int, SessionInfo> SessionPool = new Dictionary<int, SessionInfo>();
+        private static IDictionary<int, SessionInfo> SessionPool = new ConcurrentDictionary<int, SessionInfo>();
 
         public RestClientPoxy()
         {

@@ -226,6 +226,42 @@ namespace Jalnovik.EDS.ExcelAddIn.Core.Tests
         }
 
         [Fact]
+        public void SessionsSetOnManyThreadsAtOnceAreEachKept()
+        {
+            int lost = 0;
+            var start = new System.Threading.Barrier(8);
+            var threads = Enumerable.Range(0, 8).Select(n => new System.Threading.Thread(() =>
+            {
+                start.SignalAndWait();
+                for (int i = 0; i < 1500; i++)
+                {
+                    var thread = new System.Threading.Thread(() =>
+                    {
+                        try
+                        {
+                            var session = new SessionInfo(System.Threading.Thread.CurrentThread.ManagedThreadId);
+                            RestClientPoxy.Session = session;
+                            if (RestClientPoxy.Session != session)
+                            {
+                                System.Threading.Interlocked.Increment(ref lost);
+                            }
+                        }
+                        catch (System.Exception)
+                        {
+                            System.Threading.Interlocked.Increment(ref lost);
+                        }
+                    });
+                    thread.Start();
+                    thread.Join();
+                }
+            })).ToList();
+            threads.ForEach(o => o.Start());
+            threads.ForEach(o => o.Join());
+
+            Assert.Equal(0, lost);
+        }
+
+        [Fact]
         public void ProxyRunsItsKeepAliveThreadUntilDisposed()
         {
             var proxy = new EchoServiceProxy();
