@@ -396,11 +396,12 @@ namespace Jalnovik.EDS.ExcelAddIn.Core
                 
                 state1.Waiter.Set();
             }, state);
-            // If the wait times out, the callback may still run later and set the state, but
-            // nothing reads that state.
+            // If the wait times out, the request is aborted, so a late callback gets no response
+            // that would stay open.
             bool isSucess = waiter.WaitOne(timeout);
             if (!isSucess)
             {
+                request.Abort();
                 throw new EpdSystemException("Session time out!" + request.RequestUri.ToString());
             }
             exception = state.Exception;
@@ -452,13 +453,13 @@ namespace Jalnovik.EDS.ExcelAddIn.Core
                     // 获取响应中的应该跳转的URL
                     nextUrl = response.Headers["Location"];
                     // Only the first Set-Cookie value is split on ';', so cookie attributes such
-                    // as Path show up as items here too.
+                    // as Path show up as items here too. An item may follow a space after ';'.
                     var cookies = responseCookies.Split(new char[] { ';' },
                         StringSplitOptions.RemoveEmptyEntries);
                     string jwt = cookies.FirstOrDefault(o => o.Trim().StartsWith("JwtAuth="));
                     if (jwt != null)
                     {
-                        jwt = jwt.Substring("JwtAuth=".Length);
+                        jwt = jwt.Trim().Substring("JwtAuth=".Length);
                     }
                     // Contains is used, not StartsWith, so a name that ends in "SESSION=", such as
                     // JSESSIONID=, can also match. The value is taken after the first "SESSION=".
@@ -495,6 +496,8 @@ namespace Jalnovik.EDS.ExcelAddIn.Core
                         request.UserAgent = "Mozilla/4.0 (compatible; MSIE 6.0; Windows NT 5.2; .NET CLR 1.0.3705;)";
 
                         request.Timeout = timeout;
+                        // 第一次登录的响应已读完, 先关闭再取跳转后的响应
+                        response.Close();
                         response = (HttpWebResponse)request.GetResponse();
                         if (response.Headers.AllKeys.Contains("Set-Cookie"))
                         {
@@ -504,7 +507,7 @@ namespace Jalnovik.EDS.ExcelAddIn.Core
                             string jSession = cookies2.FirstOrDefault(o => o.Trim().StartsWith("JSESSIONID="));
                             if (jSession != null)
                             {
-                                jSession = jSession.Substring("JSESSIONID=".Length);
+                                jSession = jSession.Trim().Substring("JSESSIONID=".Length);
                             }
                             session = cookies2.FirstOrDefault(o => o.Trim().Contains("SESSION="));
                             if (session != null)

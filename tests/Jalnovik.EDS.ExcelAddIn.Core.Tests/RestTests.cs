@@ -137,6 +137,39 @@ namespace Jalnovik.EDS.ExcelAddIn.Core.Tests
         }
 
         [Fact]
+        public void LoginReadsCookiesThatFollowASpace()
+        {
+            var probe = new TcpListener(IPAddress.Loopback, 0);
+            probe.Start();
+            string prefix = "http://127.0.0.1:" + ((IPEndPoint)probe.LocalEndpoint).Port + "/";
+            probe.Stop();
+            using (var listener = new HttpListener())
+            {
+                listener.Prefixes.Add(prefix);
+                listener.Start();
+                // 服务器把 JwtAuth 和 JSESSIONID 放在 "; " 之后
+                var server = System.Threading.Tasks.Task.Run(() =>
+                {
+                    var login = listener.GetContext().Response;
+                    login.Headers.Add("Set-Cookie", "SESSION=s1; JwtAuth=j1; Path=/");
+                    login.RedirectLocation = prefix + "sso";
+                    login.StatusCode = 302;
+                    login.Close();
+                    var sso = listener.GetContext().Response;
+                    sso.Headers.Add("Set-Cookie", "SESSION=s1; JSESSIONID=js1; Path=/");
+                    sso.Close();
+                });
+                var session = new SessionInfo(1);
+                new RestClient(session) { EndPoint = prefix + "login", Method = HttpVerb.POST }.MakeRequest();
+                server.Wait();
+
+                Assert.Equal("s1", session.SessionId);
+                Assert.Equal("j1", session.JwtAuth);
+                Assert.Equal("js1", session.JSessionId);
+            }
+        }
+
+        [Fact]
         public void RestClientBodiesVerbsAndErrors()
         {
             var session = Login();
