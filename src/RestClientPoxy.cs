@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Reflection;
 using System.Threading;
@@ -429,12 +430,12 @@ namespace Jalnovik.EDS.ExcelAddIn.Core
                                 }
                                 else
                                 {
-                                    postData[pathVariable] = value.ToString();
+                                    postData[pathVariable] = Convert.ToString(value, CultureInfo.InvariantCulture);
                                 }
                             }
                             else
                             {
-                                postData[pathVariable] = value.ToString();
+                                postData[pathVariable] = Convert.ToString(value, CultureInfo.InvariantCulture);
                             }
                         }
                         else if (parameter.ParameterType == typeof(string))
@@ -443,9 +444,9 @@ namespace Jalnovik.EDS.ExcelAddIn.Core
                         }
                         else if (parameter.ParameterType.IsValueType)
                         {
-                            // Value types use the current culture's ToString, e.g. a decimal may
-                            // be written with a comma.
-                            postData[new PathVariableAttribute() { Name = parameter.Name, IsBody = true }] = value + "";
+                            // Value types are written in the invariant culture, so a decimal keeps
+                            // its point whatever the machine's culture.
+                            postData[new PathVariableAttribute() { Name = parameter.Name, IsBody = true }] = Convert.ToString(value, CultureInfo.InvariantCulture);
                         }
                         else
                         {
