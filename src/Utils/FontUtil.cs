@@ -12,19 +12,17 @@ namespace Jalnovik.EDS.ExcelAddIn.Core.Utils
         {
             try
             {
+                string str = System.Threading.Thread.CurrentThread.CurrentUICulture.ToString();
+                if (str == "ja" || str == "ja-JP" || str == "ja_JP")
                 {
-                    string str = System.Threading.Thread.CurrentThread.CurrentUICulture.ToString();
-                    if (str == "ja" || str == "ja-JP" || str == "ja_JP")
+                    PrivateFontCollection pfc = new PrivateFontCollection();
+                    string fontFile = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, @"Fonts\MSGothic.ttc");
+                    pfc.AddFontFile(fontFile);
+                    Font font = new Font(pfc.Families[0].Name, 9f, FontStyle.Regular, GraphicsUnit.Point, 128);
+                    form.Font = font;
+                    foreach (Control item in form.Controls)
                     {
-                        PrivateFontCollection pfc = new PrivateFontCollection();
-                        string fontFile = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, @"Fonts\MSGothic.ttc");
-                        pfc.AddFontFile(fontFile);
-                        Font font = new Font(pfc.Families[0].Name, 9f, FontStyle.Regular, GraphicsUnit.Point, 128);
-                        form.Font = font;
-                        foreach (var item in form.Controls)
-                        {
-                            ((Control)item).Font = font;
-                        }
+                        item.Font = font;
                     }
                 }
             }
@@ -37,12 +35,10 @@ namespace Jalnovik.EDS.ExcelAddIn.Core.Utils
         public static string CurrentFont()
         {
             string fontId = "Arial";
+            string str = System.Threading.Thread.CurrentThread.CurrentUICulture.ToString();
+            if (str == "ja" || str == "ja-JP" || str == "ja_JP")
             {
-                string str = System.Threading.Thread.CurrentThread.CurrentUICulture.ToString();
-                if (str == "ja" || str == "ja-JP" || str == "ja_JP")
-                {
-                    fontId = "MS Gothic";
-                }
+                fontId = "MS Gothic";
             }
             return fontId;
         }
