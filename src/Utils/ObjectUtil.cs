@@ -125,8 +125,7 @@ namespace Jalnovik.EDS.ExcelAddIn.Core.Utils
                 var eType = Enum.GetUnderlyingType(typeof(T));
                 foreach (var e in enumArray)
                 {
-                    var eValue = Enum.ToObject(typeof(T), e);
-                    if ((((int)Convert.ChangeType(value, eType) & (int)Convert.ChangeType(e, typeof(T))) != 0))
+                    if (((int)Convert.ChangeType(value, eType) & (int)Convert.ChangeType(e, typeof(T))) != 0)
                     {
                         list.Add((T)e);
                     }
