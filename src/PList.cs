@@ -98,7 +98,7 @@ namespace Jalnovik.EDS.ExcelAddIn.Core
         public new  void RemoveAt(int index)
         {
             // The base indexer is read before removal so the event can carry the removed item.
-            var item = ((List<T>)this)[index];
+            var item = this[index];
             base.RemoveAt(index);
             if (OnDelete != null)
                 OnDelete(this, new NListEventArgs<T>(item, index));

@@ -29,7 +29,7 @@ namespace Jalnovik.EDS.ExcelAddIn.Core.Criterion
         {
             if (criterions != null)
             {
-                this._criterionList = criterions.ToList<ICriterion>();
+                this._criterionList = criterions.ToList();
             }
         }
 
@@ -95,7 +95,7 @@ namespace Jalnovik.EDS.ExcelAddIn.Core.Criterion
             {
                 parameters.AddRange(criterion.GetParameters());
             }
-            return parameters.ToArray<object>();
+            return parameters.ToArray();
         }
         /// <summary>
         /// Builds one SqlParameter per merged entry, so the first-wins rule of

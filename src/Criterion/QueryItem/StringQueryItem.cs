@@ -8,7 +8,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Jalnovik.EDS.ExcelAddIn.Core.Criterion.QueryItem;
 
 namespace Jalnovik.EDS.ExcelAddIn.Core.Criterion.QueryItem
 {
@@ -140,7 +139,7 @@ namespace Jalnovik.EDS.ExcelAddIn.Core.Criterion.QueryItem
                 return null;
             }
 
-            return QueryUtils.Like(GetPropertyName(), GetValue(), postfix, (LikeMode.ANYWHERE));
+            return QueryUtils.Like(GetPropertyName(), GetValue(), postfix, LikeMode.ANYWHERE);
         }
 
         protected ICriterion NotLike(string postfix)
@@ -155,7 +154,7 @@ namespace Jalnovik.EDS.ExcelAddIn.Core.Criterion.QueryItem
                 return null;
             }
 
-            return QueryUtils.NotLike(GetPropertyName(), GetValue(), postfix, (LikeMode.ANYWHERE));
+            return QueryUtils.NotLike(GetPropertyName(), GetValue(), postfix, LikeMode.ANYWHERE);
         }
     }
 }
