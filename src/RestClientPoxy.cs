@@ -467,12 +467,6 @@ namespace Jalnovik.EDS.ExcelAddIn.Core
                             };
                             var name = !string.IsNullOrEmpty(pathVariable.Name) ? pathVariable.Name : parameter.Name;
                             pathVariable.Name = name;
-                            pathVariable = new PathVariableAttribute
-                            {
-                                IsBody = pathVariable.IsBody,
-                                Name = pathVariable.Name,
-                                Patten = pathVariable.Patten
-                            };
                             postData[pathVariable] = null;
                         }
                         else
