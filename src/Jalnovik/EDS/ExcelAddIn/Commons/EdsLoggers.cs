@@ -12,7 +12,7 @@ namespace Jalnovik.EDS.ExcelAddIn.Commons
     public class EdsLoggers
     {
         [ThreadStatic]
-        private static ILogger tempLogger;
+        private static ILogger currentLogger;
         [ThreadStatic]
         private static string currentLogName;
         private static object locker = new object();
@@ -31,7 +31,7 @@ namespace Jalnovik.EDS.ExcelAddIn.Commons
                 if (currentLogName != logKeyName)
                 {
                     currentLogName = logKeyName;
-                    tempLogger = LoggerFactory.Create(logKeyName);
+                    currentLogger = LoggerFactory.Create(logKeyName);
                 }
             }
         }
@@ -45,8 +45,8 @@ namespace Jalnovik.EDS.ExcelAddIn.Commons
             CreateLogger(logKeyName);
             // The logger factory's result is checked before use because the call that builds it
             // may leave the logger null.
-            if (tempLogger != null)
-                tempLogger.Debug(errorContent);
+            if (currentLogger != null)
+                currentLogger.Debug(errorContent);
         }
 
 
@@ -60,7 +60,7 @@ namespace Jalnovik.EDS.ExcelAddIn.Commons
             CreateLogger(logKeyName);
             // Unlike the other levels, this one does not check for null, so a null logger throws
             // here. Start and End inherit that behaviour.
-            tempLogger.Info(errorContent);
+            currentLogger.Info(errorContent);
         }
 
         /// <summary>
@@ -69,8 +69,8 @@ namespace Jalnovik.EDS.ExcelAddIn.Commons
         public static void InfoDebug(string contentKey, object contentValue, string logKeyName = null)
         {
             CreateLogger(logKeyName ?? DebugLogKeyName);
-            if (tempLogger != null)
-                tempLogger.Debug(contentKey + ":" + contentValue);
+            if (currentLogger != null)
+                currentLogger.Debug(contentKey + ":" + contentValue);
         }
 
         /// <summary>
@@ -81,8 +81,8 @@ namespace Jalnovik.EDS.ExcelAddIn.Commons
         public static void Error(string logKeyName, object errorContent, bool writeSystemLog = false)
         {
             CreateLogger(logKeyName);
-            if (tempLogger != null)
-                tempLogger.Error(errorContent);
+            if (currentLogger != null)
+                currentLogger.Error(errorContent);
 
             // Event-log writes can fail, for example when the "EDSLog" source is missing or
             // permissions are lacking. The catch drops such errors so logging never throws into
@@ -107,8 +107,8 @@ namespace Jalnovik.EDS.ExcelAddIn.Commons
         public static void Error(string logKeyName, object errorContent, Exception ex, bool writeSystemLog = false)
         {
             CreateLogger(logKeyName);
-            if (tempLogger != null)
-                tempLogger.Error(errorContent, ex);
+            if (currentLogger != null)
+                currentLogger.Error(errorContent, ex);
 
             try
             {
@@ -126,8 +126,8 @@ namespace Jalnovik.EDS.ExcelAddIn.Commons
         public static void Error(string logKeyName, Exception ex, bool writeSystemLog = false)
         {
             CreateLogger(logKeyName);
-            if (tempLogger != null)
-                tempLogger.Error(ex);
+            if (currentLogger != null)
+                currentLogger.Error(ex);
 
             try
             {
@@ -145,8 +145,8 @@ namespace Jalnovik.EDS.ExcelAddIn.Commons
         {
             // writeSystemLog has no default here, unlike Error, so every Warn call must pass it.
             CreateLogger(logKeyName);
-            if (tempLogger != null)
-                tempLogger.Warn(errorContent);
+            if (currentLogger != null)
+                currentLogger.Warn(errorContent);
 
             try
             {
@@ -163,8 +163,8 @@ namespace Jalnovik.EDS.ExcelAddIn.Commons
         public static void Warn(string logKeyName, object errorContent, Exception ex, bool writeSystemLog)
         {
             CreateLogger(logKeyName);
-            if (tempLogger != null)
-                tempLogger.Warn(errorContent, ex);
+            if (currentLogger != null)
+                currentLogger.Warn(errorContent, ex);
 
             try
             {
@@ -181,8 +181,8 @@ namespace Jalnovik.EDS.ExcelAddIn.Commons
         public static void Warn(string logKeyName, Exception ex, bool writeSystemLog)
         {
             CreateLogger(logKeyName);
-            if (tempLogger != null)
-                tempLogger.Warn(ex);
+            if (currentLogger != null)
+                currentLogger.Warn(ex);
 
             try
             {
@@ -201,8 +201,8 @@ namespace Jalnovik.EDS.ExcelAddIn.Commons
         public static void Fatal(string logKeyName, object errorContent, bool writeSystemLog)
         {
             CreateLogger(logKeyName);
-            if (tempLogger != null)
-                tempLogger.Fatal(errorContent);
+            if (currentLogger != null)
+                currentLogger.Fatal(errorContent);
 
             try
             {
@@ -221,8 +221,8 @@ namespace Jalnovik.EDS.ExcelAddIn.Commons
         public static void Fatal(string logKeyName, object errorContent, Exception ex, bool writeSystemLog)
         {
             CreateLogger(logKeyName);
-            if (tempLogger != null)
-                tempLogger.Fatal(errorContent, ex);
+            if (currentLogger != null)
+                currentLogger.Fatal(errorContent, ex);
 
             try
             {
@@ -256,8 +256,8 @@ namespace Jalnovik.EDS.ExcelAddIn.Commons
         public static void Fatal(string logKeyName, Exception ex, bool writeSystemLog)
         {
             CreateLogger(logKeyName);
-            if (tempLogger != null)
-                tempLogger.Fatal(ex);
+            if (currentLogger != null)
+                currentLogger.Fatal(ex);
 
             try
             {
