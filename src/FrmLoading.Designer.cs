@@ -34,9 +34,9 @@ partial class FrmLoading
             // 
             // pictureBox1
             // 
-            this.pictureBox1.Image = global::Jalnovik.EDS.ExcelAddIn.Core.Properties.Resources._13221810;
+            this.pictureBox1.Image = global::Jalnovik.EDS.ExcelAddIn.Core.Properties.Resources.Loading;
             this.pictureBox1.ImeMode = System.Windows.Forms.ImeMode.NoControl;
-            this.pictureBox1.InitialImage = global::Jalnovik.EDS.ExcelAddIn.Core.Properties.Resources._13221810;
+            this.pictureBox1.InitialImage = global::Jalnovik.EDS.ExcelAddIn.Core.Properties.Resources.Loading;
             this.pictureBox1.Location = new System.Drawing.Point(12, 12);
             this.pictureBox1.Name = "pictureBox1";
             this.pictureBox1.Size = new System.Drawing.Size(190, 14);

@@ -39,11 +39,11 @@ namespace Jalnovik.EDS.ExcelAddIn.Core.Properties
             }
         }
 
-        internal static global::System.Drawing.Bitmap _13221810
+        internal static global::System.Drawing.Bitmap Loading
         {
             get
             {
-                object obj = ResourceManager.GetObject("_13221810", resourceCulture);
+                object obj = ResourceManager.GetObject("Loading", resourceCulture);
                 return ((global::System.Drawing.Bitmap)(obj));
             }
         }
