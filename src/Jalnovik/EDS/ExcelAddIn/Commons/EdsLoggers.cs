@@ -25,12 +25,12 @@ namespace Jalnovik.EDS.ExcelAddIn.Commons
         private static void CreateLogger(string logKeyName)
         {
             // Name and logger are per thread, so another thread's log name can't replace the
-            // logger between this call and its use.
-            lock (locker)
+            // logger between this call and its use. The lock only keeps factory calls apart.
+            if (currentLogName != logKeyName)
             {
-                if (currentLogName != logKeyName)
+                currentLogName = logKeyName;
+                lock (locker)
                 {
-                    currentLogName = logKeyName;
                     currentLogger = LoggerFactory.Create(logKeyName);
                 }
             }
